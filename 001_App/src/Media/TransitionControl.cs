@@ -26,7 +26,7 @@ namespace App.Media
 
         private Bitmap fadeImage;
 
-        private AnimationKind animationType;
+        private EffectKind animationType;
 
         private int progress;
 
@@ -185,7 +185,7 @@ namespace App.Media
 
         [Description("Set animation type.")]
         [Category("Control Style")]
-        public AnimationKind AnimationType
+        public EffectKind AnimationType
         {
             get
             {

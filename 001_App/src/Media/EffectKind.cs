@@ -1,0 +1,34 @@
+namespace App.Media
+{
+	public enum EffectKind
+	{
+		MoveBottomLeftToTopRight,
+		MoveBottomRightToTopLeft,
+		GrowingBlocks,
+		HorizontalBlocks,
+		VerticalBlocks,
+		CircleReveal,
+		FadeIn,
+		CrossFade,
+		MoveBottomToTop,
+		EllipseReveal,
+		MoveLeftToRight,
+		ZoomIn,
+		RectangleReveal,
+		MoveRightToLeft,
+		Rotate,
+		RotateZoomIn,
+		MoveTopLeftToBottomRight,
+		MoveTopRightToBottomLeft,
+		MoveTopToBottom,
+		XAxisInterlacing,
+		Surface,
+		AllAxisInterlacing,
+		YAxisInterlacing,
+		ZoomBlocks,
+		HorizontalBlinds,
+		VerticalBlinds,
+		ClockWiseScan,
+		CounterClockWiseScan
+	}
+}
