@@ -313,11 +313,11 @@ namespace App.Media
 				for (int i = 0; i < buffer.Length; i += 2)
 				{
 					short sample = this.ReadSample(ref buffer, i);
+					start = i;
 					if ((sample <= -10000) || (sample >= 0x2710))
 					{
 						break;
 					}
-					start = i;
 				}
 			}
 			catch (Exception exception)
@@ -327,11 +327,11 @@ namespace App.Media
 			for (int i = buffer.Length - 1; i >= 0; i -= 2)
 			{
 				short sample = this.ReadSample(ref buffer, i - 1);
+				end = i;
 				if ((sample <= -10000) || (sample >= 0x2710))
 				{
 					break;
 				}
-				end = i;
 			}
 			if (start == end)
 			{
@@ -349,6 +349,7 @@ namespace App.Media
 				position++;
 			}
 			header.DataSize = trimmed.Length;
+			header.RiffSize = source.RiffSize - source.DataSize + trimmed.Length;
 			header.WriteHeader(path);
 			this.AppendData(path, ref trimmed);
 			return true;
@@ -388,7 +389,7 @@ namespace App.Media
 					return false;
 				}
 				header.DataSize = first.DataSize + second.DataSize;
-				header.RiffSize = first.RiffSize + second.RiffSize;
+				header.RiffSize = first.RiffSize + second.DataSize;
 				header.BitsPerSample = first.BitsPerSample;
 				header.Channels = first.Channels;
 				header.SampleRate = first.SampleRate;
