@@ -25,5 +25,36 @@ namespace App.Tests
 			Assert.Equal(Color.Red.ToArgb(), ((Bitmap)frames[0]).GetPixel(20, 15).ToArgb());
 			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)frames[8]).GetPixel(20, 15).ToArgb());
 		}
+
+		[Theory]
+		[InlineData(false, 1.0, 0, 128, 0)]
+		[InlineData(true, 0.5, 127, 191, 127)]
+		public void PaintsTheFillInsideADarkenedBorder(bool transparent, double opacity, int red, int green, int blue)
+		{
+			TransitionControl control = new TransitionControl();
+			control.Width = 20;
+			control.Height = 20;
+			control.BackColor = Color.White;
+			control.FillColor = Color.FromArgb(0, 128, 0);
+			control.BorderColor = Color.FromArgb(200, 100, 50);
+			control.EnableTransparency = transparent;
+			control.Opacity = opacity;
+			Bitmap bitmap = new Bitmap(20, 20);
+
+			control.DrawToBitmap(bitmap, new Rectangle(0, 0, 20, 20));
+
+			Color fill = bitmap.GetPixel(10, 10);
+			Assert.InRange(fill.R, red - 2, red + 2);
+			Assert.InRange(fill.G, green - 2, green + 2);
+			Assert.InRange(fill.B, blue - 2, blue + 2);
+			if (!transparent)
+			{
+				// The border colour as Darken(40) gives it: (200, 100, 50) becomes (120, 60, 50).
+				foreach (Point edge in new[] { new Point(0, 10), new Point(19, 10), new Point(10, 0), new Point(10, 19) })
+				{
+					Assert.Equal(Color.FromArgb(120, 60, 50).ToArgb(), bitmap.GetPixel(edge.X, edge.Y).ToArgb());
+				}
+			}
+		}
 	}
 }

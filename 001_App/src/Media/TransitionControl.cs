@@ -758,6 +758,10 @@ namespace App.Media
 
         protected override void OnPaint(PaintEventArgs pe)
         {
+            this.DrawBorder(pe.Graphics, this);
+            this.FillBackground(pe.Graphics, this);
+            this.DrawBorder(pe.Graphics, this);
+            this.StopWhenComplete(pe.Graphics, this);
         }
 
         protected override void OnResize(EventArgs e)
