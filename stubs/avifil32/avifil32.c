@@ -54,6 +54,11 @@ static int take_handle(void **table, void *item)
 	return 0;
 }
 
+static AviFile *find_file(int handle)
+{
+	return handle > 0 && handle < MAX_HANDLES ? files[handle] : NULL;
+}
+
 static AviStream *find_stream(intptr_t handle)
 {
 	return handle > 0 && handle < MAX_HANDLES ? streams[handle] : NULL;
@@ -118,7 +123,7 @@ int AVIFileOpenW(int *file, const uint16_t *fileName, int mode, int handler)
 
 int AVIFileCreateStream(int file, intptr_t *stream, const StreamInfo *info)
 {
-	if (file <= 0 || file >= MAX_HANDLES || files[file] == NULL || info->dwRate == 0)
+	if (find_file(file) == NULL || info->dwRate == 0)
 		return AVIERR_ERROR;
 	AviStream *aviStream = calloc(1, sizeof(AviStream));
 	aviStream->file = file;
@@ -219,9 +224,9 @@ int AVIStreamRelease(intptr_t stream)
 
 int AVIFileRelease(int file)
 {
-	if (file <= 0 || file >= MAX_HANDLES || files[file] == NULL)
+	AviFile *aviFile = find_file(file);
+	if (aviFile == NULL)
 		return AVIERR_ERROR;
-	AviFile *aviFile = files[file];
 	if (aviFile->headerWritten)
 		av_write_trailer(aviFile->context);
 	avio_closep(&aviFile->context->pb);
