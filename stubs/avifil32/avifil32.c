@@ -34,7 +34,7 @@ typedef struct {
 } AviFile;
 
 typedef struct {
-	int file;                 /* handle of the file the stream belongs to */
+	intptr_t file;            /* handle of the file the stream belongs to */
 	AVStream *stream;
 	AVRational timeBase;      /* dwScale / dwRate */
 	int bottomUp;             /* BITMAPINFOHEADER with a positive height */
@@ -54,7 +54,7 @@ static int take_handle(void **table, void *item)
 	return 0;
 }
 
-static AviFile *find_file(int handle)
+static AviFile *find_file(intptr_t handle)
 {
 	return handle > 0 && handle < MAX_HANDLES ? files[handle] : NULL;
 }
@@ -103,7 +103,7 @@ void AVIFileExit(void)
 {
 }
 
-int AVIFileOpenW(int *file, const uint16_t *fileName, int mode, int handler)
+int AVIFileOpenW(intptr_t *file, const uint16_t *fileName, int mode, int handler)
 {
 	(void)mode;
 	(void)handler;
@@ -121,7 +121,7 @@ int AVIFileOpenW(int *file, const uint16_t *fileName, int mode, int handler)
 	return AVIERR_ERROR;
 }
 
-int AVIFileCreateStream(int file, intptr_t *stream, const StreamInfo *info)
+int AVIFileCreateStream(intptr_t file, intptr_t *stream, const StreamInfo *info)
 {
 	if (find_file(file) == NULL || info->dwRate == 0)
 		return AVIERR_ERROR;
@@ -222,7 +222,7 @@ int AVIStreamRelease(intptr_t stream)
 	return 0;
 }
 
-int AVIFileRelease(int file)
+int AVIFileRelease(intptr_t file)
 {
 	AviFile *aviFile = find_file(file);
 	if (aviFile == NULL)

@@ -9,9 +9,9 @@ namespace App.Media
 		[DllImport("avifil32.dll")]
 		public static extern void AVIFileInit();
 		[DllImport("avifil32.dll")]
-		public static extern int AVIFileOpenW(ref int file, [MarshalAs(UnmanagedType.LPWStr)] string fileName, int mode, int handler);
+		public static extern int AVIFileOpenW(ref IntPtr file, [MarshalAs(UnmanagedType.LPWStr)] string fileName, int mode, int handler);
 		[DllImport("avifil32.dll")]
-		public static extern int AVIFileCreateStream(int file, out IntPtr stream, ref StreamInfo info);
+		public static extern int AVIFileCreateStream(IntPtr file, out IntPtr stream, ref StreamInfo info);
 		[DllImport("avifil32.dll")]
 		public static extern int AVIMakeCompressedStream(out IntPtr compressedStream, IntPtr sourceStream, ref CompressOptions options, int handler);
 		[DllImport("avifil32.dll")]
@@ -23,7 +23,7 @@ namespace App.Media
 		[DllImport("avifil32.dll")]
 		public static extern int AVIStreamRelease(IntPtr stream);
 		[DllImport("avifil32.dll")]
-		public static extern int AVIFileRelease(int file);
+		public static extern int AVIFileRelease(IntPtr file);
 		[DllImport("avifil32.dll")]
 		public static extern void AVIFileExit();
 	}

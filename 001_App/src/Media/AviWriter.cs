@@ -7,7 +7,7 @@ namespace App.Media
 	public class AviWriter
 	{
 		// Fields
-		private int aviFile;
+		private IntPtr aviFile;
 		private IntPtr stream;
 		private IntPtr compressedStream;
 		private uint rate;
@@ -35,6 +35,7 @@ namespace App.Media
 				BitmapData data = bitmap.LockBits(new Rectangle(0, 0, frameWidth, frameHeight), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 				this.stride = (uint)data.Stride;
 				bitmap.UnlockBits(data);
+				bitmap.Dispose();
 				AviInterop.AVIFileInit();
 				this.result = AviInterop.AVIFileOpenW(ref this.aviFile, path, 0x1001, 0);
 				if (this.result != 0)
@@ -47,15 +48,15 @@ namespace App.Media
 
 		public void Close()
 		{
-			if (this.stream.ToInt32() != 0)
+			if (this.stream != IntPtr.Zero)
 			{
 				AviInterop.AVIStreamRelease(this.stream);
 			}
-			if (this.compressedStream.ToInt32() != 0)
+			if (this.compressedStream != IntPtr.Zero)
 			{
 				AviInterop.AVIStreamRelease(this.compressedStream);
 			}
-			if (this.aviFile != 0)
+			if (this.aviFile != IntPtr.Zero)
 			{
 				AviInterop.AVIFileRelease(this.aviFile);
 			}
@@ -70,6 +71,10 @@ namespace App.Media
 				{
 					this.CreateStream();
 					this.CreateCompressedStream();
+					if (!this.Succeeded)
+					{
+						return;
+					}
 				}
 				frame.RotateFlip(RotateFlipType.Rotate180FlipX);
 				BitmapData data = frame.LockBits(new Rectangle(0, 0, (int)this.width, (int)this.height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
@@ -113,6 +118,10 @@ namespace App.Media
 				try
 				{
 					this.result = AviInterop.AVIFileCreateStream(this.aviFile, out this.stream, ref info);
+					if (this.result != 0)
+					{
+						this.Succeeded = false;
+					}
 				}
 				catch (Exception exception)
 				{
@@ -135,6 +144,11 @@ namespace App.Media
 					options.jx = new IntPtr(0);
 					options.jz = new IntPtr(0);
 					this.result = AviInterop.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref options, 0);
+					if (this.result != 0)
+					{
+						this.Succeeded = false;
+						return;
+					}
 					StreamFormat format;
 					format = new StreamFormat();
 					format.kc = 40;
@@ -144,9 +158,14 @@ namespace App.Media
 					format.kg = 0x18;
 					format.ki = this.stride * this.height;
 					this.result = AviInterop.AVIStreamSetFormat(this.compressedStream, 0, ref format, 40);
+					if (this.result != 0)
+					{
+						this.Succeeded = false;
+					}
 				}
-				catch (Exception)
+				catch (Exception exception)
 				{
+					this.ErrorMessage = exception.Message;
 					this.Succeeded = false;
 				}
 			}
