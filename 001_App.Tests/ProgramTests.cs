@@ -109,6 +109,29 @@ namespace App.Tests
 		}
 
 		[Fact]
+		public void MixIsRefusedAcrossFormatsOrFromAnEmptyFile()
+		{
+			string first = Wav(1, 8000, 1001, 2001);
+
+			Assert.Equal("False", Run(0, "mix", first, Wav(1, 44100, 101)));
+			Assert.Equal("False", Run(0, "mix", first, Wav(1, 8000)));
+			Assert.Equal(new short[] { 1001, 2001 }, TestHelpers.ReadSamples(first));
+		}
+
+		[Fact]
+		public void VolumeAndMixClipLoudSamplesToTheRange()
+		{
+			string loud = Wav(1, 8000, 30001);
+			string mixed = Wav(1, 8000, 30001);
+
+			Assert.Equal("True", Run(0, "volume", loud, "up", "50"));
+			Assert.Equal("True", Run(0, "mix", mixed, Wav(1, 8000, 10001)));
+
+			Assert.Equal(new short[] { short.MaxValue }, TestHelpers.ReadSamples(loud));
+			Assert.Equal(new short[] { short.MaxValue }, TestHelpers.ReadSamples(mixed));
+		}
+
+		[Fact]
 		public void TrimCutsTheQuietSamplesOffBothEnds()
 		{
 			string path = Wav(1, 8000, 0, 5, -9999, 20001, 0, -20001, 0, 9999);

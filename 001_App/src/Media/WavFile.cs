@@ -198,11 +198,11 @@ namespace App.Media
 					change = Convert.ToInt16((sample * percent) / 100);
 					if (increase)
 					{
-						sample = (short)(sample + change);
+						sample = (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample + change));
 					}
 					else
 					{
-						sample = (short)(sample - change);
+						sample = (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample - change));
 					}
 				}
 				catch
@@ -249,6 +249,10 @@ namespace App.Media
 			{
 				return false;
 			}
+			if (!this.HasSameFormat(ref first, ref second) || (second.DataSize == 0))
+			{
+				return false;
+			}
 			header.DataSize = first.DataSize;
 			header.RiffSize = first.RiffSize;
 			header.BitsPerSample = first.BitsPerSample;
@@ -266,7 +270,7 @@ namespace App.Media
 				}
 				short firstSample = this.ReadSample(ref firstData, index);
 				short secondSample = this.ReadSample(ref secondData, secondIndex);
-				short mixed = 0;
+				short mixed = ((firstSample + secondSample) < 0) ? short.MinValue : short.MaxValue;
 				if (((firstSample + secondSample) >= -32768) && ((firstSample + secondSample) <= 0x7fff))
 				{
 					mixed = Convert.ToInt16(firstSample + secondSample);
