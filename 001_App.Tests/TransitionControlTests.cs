@@ -32,8 +32,7 @@ namespace App.Tests
 		public void PaintsTheFillInsideADarkenedBorder(bool transparent, double opacity, int red, int green, int blue)
 		{
 			TransitionControl control = new TransitionControl();
-			control.Width = 20;
-			control.Height = 20;
+			control.Size = new Size(20, 20);
 			control.BackColor = Color.White;
 			control.FillColor = Color.FromArgb(0, 128, 0);
 			control.BorderColor = Color.FromArgb(200, 100, 50);
@@ -49,10 +48,10 @@ namespace App.Tests
 			Assert.InRange(fill.B, blue - 2, blue + 2);
 			if (!transparent)
 			{
-				// The border colour as Darken(40) gives it: (200, 100, 50) becomes (120, 60, 50).
+				// The border colour darkened by 40%: (200, 100, 50) becomes (120, 60, 30).
 				foreach (Point edge in new[] { new Point(0, 10), new Point(19, 10), new Point(10, 0), new Point(10, 19) })
 				{
-					Assert.Equal(Color.FromArgb(120, 60, 50).ToArgb(), bitmap.GetPixel(edge.X, edge.Y).ToArgb());
+					Assert.Equal(Color.FromArgb(120, 60, 30).ToArgb(), bitmap.GetPixel(edge.X, edge.Y).ToArgb());
 				}
 			}
 		}

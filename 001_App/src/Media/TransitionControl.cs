@@ -58,10 +58,11 @@ namespace App.Media
         {
             get
             {
-                return this.size;
+                return base.Size;
             }
             set
             {
+                base.Size = value;
                 bool flag = value != this.size;
                 if (flag)
                 {
@@ -467,6 +468,7 @@ namespace App.Media
                             Matrix matrix = new Matrix(scale, 0f, 0f, scale, centerX, centerY);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(-width / 2, -height / 2, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
+                            matrix.Dispose();
                             break;
                         }
                     case EffectKind.RectangleReveal:
@@ -498,6 +500,7 @@ namespace App.Media
                             matrix.Rotate(angle, MatrixOrder.Append);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle((int)(-width / 2f), (int)(-(float)height / 2f), width, height), 0, 0, width, height, GraphicsUnit.Pixel);
+                            matrix.Dispose();
                             break;
                         }
                     case EffectKind.RotateZoomIn:
@@ -514,6 +517,7 @@ namespace App.Media
                             matrix.Rotate(angle, MatrixOrder.Prepend);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(-width / 2, -height / 2, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
+                            matrix.Dispose();
                             break;
                         }
                     case EffectKind.MoveTopLeftToBottomRight:
@@ -629,13 +633,15 @@ namespace App.Media
                 }
                 frames[frame] = (Image)bitmap.Clone();
             }
+            graphics.Dispose();
+            bitmap.Dispose();
             return frames;
         }
 
         private GraphicsPath CreateSpiralPath(int width, int height, int percent)
         {
             double angleStep = this.gridSize * 6.283185307179586 / 100.0;
-            double scale = Math.Max(width, height) / 100;
+            double scale = Math.Max(width, height) / 100.0;
             GraphicsPath path = new GraphicsPath(FillMode.Winding);
             float centerX = width / 2;
             float centerY = height / 2;
@@ -777,9 +783,9 @@ namespace App.Media
                 throw new ArgumentOutOfRangeException(MessageText.adm(1880496309u));
             }
             int a = (int)(color.A * this.Opacity);
-            int r = (int)(color.R) + Convert.ToInt32((255 - color.R) / 100 * fAmt);
-            int g = (int)(color.G) + Convert.ToInt32((255 - color.G) / 100 * fAmt);
-            int b = (int)(color.B) + Convert.ToInt32((255 - color.B) / 100 * fAmt);
+            int r = (int)(color.R) + Convert.ToInt32((255 - color.R) / 100f * fAmt);
+            int g = (int)(color.G) + Convert.ToInt32((255 - color.G) / 100f * fAmt);
+            int b = (int)(color.B) + Convert.ToInt32((255 - color.B) / 100f * fAmt);
             return Color.FromArgb(a, r, g, b);
         }
 
@@ -790,9 +796,9 @@ namespace App.Media
                 throw new ArgumentOutOfRangeException(MessageText.adm(1880496309u));
             }
             int a = (int)(color.A * this.Opacity);
-            int r = (int)(color.R - Convert.ToInt32(color.R / 100 * fAmt));
-            int g = (int)(color.G - Convert.ToInt32(color.G / 100 * fAmt));
-            int b = (int)(color.B - Convert.ToInt32(color.B / 100 * fAmt));
+            int r = (int)(color.R - Convert.ToInt32(color.R / 100f * fAmt));
+            int g = (int)(color.G - Convert.ToInt32(color.G / 100f * fAmt));
+            int b = (int)(color.B - Convert.ToInt32(color.B / 100f * fAmt));
             return Color.FromArgb(a, r, g, b);
         }
 
@@ -801,6 +807,10 @@ namespace App.Media
             if (disposing && this.components != null)
             {
                 this.components.Dispose();
+            }
+            if (disposing)
+            {
+                this.timer.Dispose();
             }
             base.Dispose(disposing);
         }
