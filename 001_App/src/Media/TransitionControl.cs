@@ -62,11 +62,11 @@ namespace App.Media
             }
             set
             {
-                base.Size = value;
-                bool flag = value != this.size;
+                bool flag = value != base.Size;
                 if (flag)
                 {
                     this.size = value;
+                    base.Size = value;
                     this.Refresh();
                 }
             }
