@@ -107,14 +107,14 @@ namespace App.Media
 			{
 				StreamInfo info;
 				info = new StreamInfo();
-				info.gi = this.streamType;
-				info.gj = this.codec;
-				info.go = 1;
-				info.gp = this.rate;
-				info.gt = this.height * this.stride;
-				info.gu = uint.MaxValue;
-				info.gy = this.width;
-				info.gz = this.height;
+				info.fccType = this.streamType;
+				info.fccHandler = this.codec;
+				info.dwScale = 1;
+				info.dwRate = this.rate;
+				info.dwSuggestedBufferSize = this.height * this.stride;
+				info.dwQuality = uint.MaxValue;
+				info.rcFrameRight = this.width;
+				info.rcFrameBottom = this.height;
 				try
 				{
 					this.result = AviInterop.AVIFileCreateStream(this.aviFile, out this.stream, ref info);
@@ -139,10 +139,10 @@ namespace App.Media
 				{
 					CompressOptions options;
 					options = new CompressOptions();
-					options.jr = this.streamType;
-					options.js = this.codec;
-					options.jx = new IntPtr(0);
-					options.jz = new IntPtr(0);
+					options.fccType = this.streamType;
+					options.fccHandler = this.codec;
+					options.lpFormat = new IntPtr(0);
+					options.lpParms = new IntPtr(0);
 					this.result = AviInterop.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref options, 0);
 					if (this.result != 0)
 					{
@@ -151,12 +151,12 @@ namespace App.Media
 					}
 					StreamFormat format;
 					format = new StreamFormat();
-					format.kc = 40;
-					format.kd = (int)this.width;
-					format.ke = (int)this.height;
-					format.kf = 1;
-					format.kg = 0x18;
-					format.ki = this.stride * this.height;
+					format.biSize = 40;
+					format.biWidth = (int)this.width;
+					format.biHeight = (int)this.height;
+					format.biPlanes = 1;
+					format.biBitCount = 0x18;
+					format.biSizeImage = this.stride * this.height;
 					this.result = AviInterop.AVIStreamSetFormat(this.compressedStream, 0, ref format, 40);
 					if (this.result != 0)
 					{

@@ -7,16 +7,16 @@ namespace App.Media
 	[StructLayout(LayoutKind.Sequential)]
 	internal struct CompressOptions
 	{
-		public uint jr;
-		public uint js;
-		public uint jt;
-		public uint ju;
-		public uint jv;
-		public uint jw;
-		public IntPtr jx;
-		public uint jy;
-		public IntPtr jz;
-		public uint ka;
-		public uint kb;
+		public uint fccType;
+		public uint fccHandler;
+		public uint dwKeyFrameEvery;
+		public uint dwQuality;
+		public uint dwBytesPerSecond;
+		public uint dwFlags;
+		public IntPtr lpFormat;
+		public uint cbFormat;
+		public IntPtr lpParms;
+		public uint cbParms;
+		public uint dwInterleaveEvery;
 	}
 }

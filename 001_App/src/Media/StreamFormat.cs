@@ -6,16 +6,16 @@ namespace App.Media
 	[StructLayout(LayoutKind.Sequential)]
 	internal struct StreamFormat
 	{
-		public uint kc;
-		public int kd;
-		public int ke;
-		public ushort kf;
-		public ushort kg;
-		public uint kh;
-		public uint ki;
-		public int kj;
-		public int kk;
-		public uint kl;
-		public uint km;
+		public uint biSize;
+		public int biWidth;
+		public int biHeight;
+		public ushort biPlanes;
+		public ushort biBitCount;
+		public uint biCompression;
+		public uint biSizeImage;
+		public int biXPelsPerMeter;
+		public int biYPelsPerMeter;
+		public uint biClrUsed;
+		public uint biClrImportant;
 	}
 }

@@ -6,27 +6,27 @@ namespace App.Media
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 	internal struct StreamInfo
 	{
-		public uint gi;
-		public uint gj;
-		public uint gk;
-		public uint gl;
-		public ushort gm;
-		public ushort gn;
-		public uint go;
-		public uint gp;
-		public uint gq;
-		public uint gr;
-		public uint gs;
-		public uint gt;
-		public uint gu;
-		public uint gv;
-		public uint gw;
-		public uint gx;
-		public uint gy;
-		public uint gz;
-		public uint ha;
-		public uint hb;
+		public uint fccType;
+		public uint fccHandler;
+		public uint dwFlags;
+		public uint dwCaps;
+		public ushort wPriority;
+		public ushort wLanguage;
+		public uint dwScale;
+		public uint dwRate;
+		public uint dwStart;
+		public uint dwLength;
+		public uint dwInitialFrames;
+		public uint dwSuggestedBufferSize;
+		public uint dwQuality;
+		public uint dwSampleSize;
+		public uint rcFrameLeft;
+		public uint rcFrameTop;
+		public uint rcFrameRight;
+		public uint rcFrameBottom;
+		public uint dwEditCount;
+		public uint dwFormatChangeCount;
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
-		public string hc;
+		public string szName;
 	}
 }
