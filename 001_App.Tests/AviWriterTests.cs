@@ -19,7 +19,7 @@ namespace App.Tests
 			{
 				graphics.FillRectangle(Brushes.Blue, 0, 0, 8, 3);
 			}
-			AviWriter writer = new AviWriter(path, FourCc.abq("DIB "), 25, 8, 6);
+			AviWriter writer = new AviWriter(path, FourCc.FromString("DIB "), 25, 8, 6);
 			for (int i = 0; i < 3; i++)
 			{
 				writer.WriteFrame((Bitmap)picture.Clone(), false);
@@ -45,7 +45,7 @@ namespace App.Tests
 		[Fact]
 		public void APathThatCannotBeCreatedFails()
 		{
-			AviWriter writer = new AviWriter(Path.Combine(TestHelpers.TempPath("missing"), "out.avi"), FourCc.abq("DIB "), 25, 8, 6);
+			AviWriter writer = new AviWriter(Path.Combine(TestHelpers.TempPath("missing"), "out.avi"), FourCc.FromString("DIB "), 25, 8, 6);
 
 			Assert.False(writer.Succeeded);
 		}

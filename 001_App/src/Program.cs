@@ -58,7 +58,7 @@ namespace App
 			{
 				return;
 			}
-			AviWriter writer = new AviWriter(output, FourCc.abq("DIB "), FrameRate, frames[0].Width, frames[0].Height);
+			AviWriter writer = new AviWriter(output, FourCc.FromString("DIB "), FrameRate, frames[0].Width, frames[0].Height);
 			for (int i = dialog.FirstValue; i <= dialog.SecondValue; i++)
 			{
 				writer.WriteFrame((Bitmap)frames[i], false);

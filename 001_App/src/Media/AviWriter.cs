@@ -26,7 +26,7 @@ namespace App.Media
 		{
 			if (this.Succeeded)
 			{
-				this.streamType = FourCc.abq(MessageText.adm(""));
+				this.streamType = FourCc.FromString(MessageText.adm(""));
 				this.codec = codecHandler;
 				this.rate = frameRate;
 				this.width = (uint)frameWidth;
