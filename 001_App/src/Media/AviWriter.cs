@@ -105,8 +105,7 @@ namespace App.Media
 		{
 			if (this.Succeeded)
 			{
-				StreamInfo info;
-				info = new StreamInfo();
+				StreamInfo info = new StreamInfo();
 				info.fccType = this.streamType;
 				info.fccHandler = this.codec;
 				info.dwScale = 1;
@@ -137,20 +136,18 @@ namespace App.Media
 			{
 				try
 				{
-					CompressOptions options;
-					options = new CompressOptions();
+					CompressOptions options = new CompressOptions();
 					options.fccType = this.streamType;
 					options.fccHandler = this.codec;
-					options.lpFormat = new IntPtr(0);
-					options.lpParms = new IntPtr(0);
+					options.lpFormat = IntPtr.Zero;
+					options.lpParms = IntPtr.Zero;
 					this.result = AviInterop.AVIMakeCompressedStream(out this.compressedStream, this.stream, ref options, 0);
 					if (this.result != 0)
 					{
 						this.Succeeded = false;
 						return;
 					}
-					StreamFormat format;
-					format = new StreamFormat();
+					StreamFormat format = new StreamFormat();
 					format.biSize = 40;
 					format.biWidth = (int)this.width;
 					format.biHeight = (int)this.height;
