@@ -45,7 +45,7 @@ namespace App.Media
 				this.DataSize = ((int)input.Length) - 0x2c;
 				byte[] buffer = new byte[input.Length - 0x2cL];
 				input.Position = 0x2cL;
-				input.Read(buffer, 0, (int)Math.Round((double)buffer.Length));
+				input.Read(buffer, 0, buffer.Length);
 			}
 			catch
 			{
@@ -92,10 +92,10 @@ namespace App.Media
 				chArray2[7] = ' ';
 				writer.Write(chArray2);
 				writer.Write(0x10);
-				writer.Write((short)1);
+				writer.Write(PcmFormat);
 				writer.Write(this.Channels);
 				writer.Write(this.SampleRate);
-				writer.Write((int)Math.Round((double)(this.SampleRate * ((this.BitsPerSample * this.Channels) / 8))));
+				writer.Write(this.SampleRate * ((this.BitsPerSample * this.Channels) / 8));
 				writer.Write((short)((this.BitsPerSample * this.Channels) / 8));
 				writer.Write(this.BitsPerSample);
 				char[] chArray3 = new char[4];
@@ -130,7 +130,7 @@ namespace App.Media
 			}
 			WavFile header = new WavFile();
 			header.ReadHeader(path);
-			if (header.BitsPerSample != 0x10)
+			if (header.BitsPerSample != StandardBitsPerSample)
 			{
 				return false;
 			}
@@ -138,7 +138,7 @@ namespace App.Media
 			{
 				return false;
 			}
-			if (header.SampleRate != 0x1f40)
+			if (header.SampleRate != StandardSampleRate)
 			{
 				return false;
 			}
@@ -271,7 +271,7 @@ namespace App.Media
 				short firstSample = this.ReadSample(ref firstData, index);
 				short secondSample = this.ReadSample(ref secondData, secondIndex);
 				short mixed = ((firstSample + secondSample) < 0) ? short.MinValue : short.MaxValue;
-				if (((firstSample + secondSample) >= -32768) && ((firstSample + secondSample) <= 0x7fff))
+				if (((firstSample + secondSample) >= short.MinValue) && ((firstSample + secondSample) <= short.MaxValue))
 				{
 					mixed = Convert.ToInt16(firstSample + secondSample);
 				}
@@ -318,7 +318,7 @@ namespace App.Media
 				{
 					short sample = this.ReadSample(ref buffer, i);
 					start = i;
-					if ((sample <= -10000) || (sample >= 0x2710))
+					if ((sample <= SilenceLow) || (sample >= SilenceHigh))
 					{
 						break;
 					}
@@ -332,7 +332,7 @@ namespace App.Media
 			{
 				short sample = this.ReadSample(ref buffer, i - 1);
 				end = i;
-				if ((sample <= -10000) || (sample >= 0x2710))
+				if ((sample <= SilenceLow) || (sample >= SilenceHigh))
 				{
 					break;
 				}
@@ -417,14 +417,14 @@ namespace App.Media
 			short num = BitConverter.ToInt16(bytes, offset);
 			if (num != 0)
 			{
-				num = Convert.ToInt16((int)((~num | ((short)1))));
+				num = Convert.ToInt16(~num | 1);
 			}
 			return num;
 		}
 
 		private byte[] EncodeSample(short sample)
 		{
-			sample = Convert.ToInt16((int)((~sample | ((short)1))));
+			sample = Convert.ToInt16(~sample | 1);
 			return BitConverter.GetBytes(sample);
 		}
 
@@ -435,7 +435,7 @@ namespace App.Media
 				FileStream input = new FileStream(path, FileMode.Open, FileAccess.Read);
 				byte[] buffer = new byte[input.Length - 0x2cL];
 				input.Position = 0x2cL;
-				input.Read(buffer, 0, (int)Math.Round((double)buffer.Length));
+				input.Read(buffer, 0, buffer.Length);
 				input.Close();
 				return buffer;
 			}
