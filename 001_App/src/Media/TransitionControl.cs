@@ -62,8 +62,7 @@ namespace App.Media
             }
             set
             {
-                bool flag = value != base.Size;
-                if (flag)
+                if (value != base.Size)
                 {
                     this.size = value;
                     base.Size = value;
@@ -104,12 +103,11 @@ namespace App.Media
             }
             set
             {
-                while (value != this.opacity)
+                if (value != this.opacity)
                 {
                     this.opacity = value;
                     this.UpdateStyles();
                     this.Refresh();
-                    break;
                 }
             }
         }
@@ -127,11 +125,10 @@ namespace App.Media
             }
             set
             {
-                while (value != this.enableTransparency)
+                if (value != this.enableTransparency)
                 {
                     this.enableTransparency = value;
                     this.Refresh();
-                    break;
                 }
             }
         }
@@ -285,7 +282,7 @@ namespace App.Media
                 {
                     case EffectKind.MoveBottomLeftToTopRight:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(width * p / 100 - width), (float)(-(height * p / 100) + height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, width * p / 100 - width, -(height * p / 100) + height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -293,7 +290,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveBottomRightToTopLeft:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(-(width * p / 100) + width), (float)(-(height * p / 100) + height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, -(width * p / 100) + width, -(height * p / 100) + height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -326,7 +323,7 @@ namespace App.Media
                     case EffectKind.HorizontalBlocks:
                         {
                             this.clipPath = new GraphicsPath();
-                            int cellWidth = Convert.ToInt32(width * p / 100) / gs;
+                            int cellWidth = width * p / 100 / gs;
                             int cellHeight = height / gs;
                             int row = 0;
                             int top = 0;
@@ -362,7 +359,7 @@ namespace App.Media
                         {
                             this.clipPath = new GraphicsPath();
                             int cellWidth = width / gs;
-                            int cellHeight = Convert.ToInt32(height * p / 100) / gs;
+                            int cellHeight = height * p / 100 / gs;
                             int column = 0;
                             int left = 0;
                             while (left < width)
@@ -431,7 +428,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveBottomToTop:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, 0f, (float)(-(height * p / 100) + height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, 0f, -(height * p / 100) + height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -450,7 +447,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveLeftToRight:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(width * p / 100 - width), 0f);
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, width * p / 100 - width, 0f);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -485,7 +482,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveRightToLeft:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(-(width * p / 100) + width), 0f);
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, -(width * p / 100) + width, 0f);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -522,7 +519,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveTopLeftToBottomRight:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(width * p / 100 - width), (float)(height * p / 100 - height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, width * p / 100 - width, height * p / 100 - height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -530,7 +527,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveTopRightToBottomLeft:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, (float)(-(width * p / 100) + width), (float)(height * p / 100 - height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, -(width * p / 100) + width, height * p / 100 - height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -538,7 +535,7 @@ namespace App.Media
                         }
                     case EffectKind.MoveTopToBottom:
                         {
-                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, 0f, (float)(height * p / 100 - height));
+                            Matrix matrix = new Matrix(1f, 0f, 0f, 1f, 0f, height * p / 100 - height);
                             graphics.Transform = matrix;
                             graphics.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
                             matrix.Dispose();
@@ -676,10 +673,9 @@ namespace App.Media
         {
             TimeSpan timeSpan = DateTime.Now - this.startTime;
             this.progress = (int)Convert.ToSingle(100.0 / this.duration.TotalSeconds * timeSpan.TotalSeconds);
-            while (this.progress > 100)
+            if (this.progress > 100)
             {
                 this.progress = 100;
-                break;
             }
             this.Invalidate();
         }
@@ -694,61 +690,53 @@ namespace App.Media
             }
             finally
             {
-                Pen pen2 = pen;
-                while (pen2 != null)
+                if (pen != null)
                 {
-                    pen2.Dispose();
-                    break;
+                    pen.Dispose();
                 }
             }
         }
 
         private void FillBackground(Graphics graphics, TransitionControl control)
         {
-            while (this.EnableTransparency)
+            if (this.EnableTransparency)
             {
-                SolidBrush solidBrush = new SolidBrush(control.BackColor);
+                SolidBrush backBrush = new SolidBrush(control.BackColor);
                 try
                 {
-                    graphics.FillRectangle(solidBrush, this.borderRect);
-                    SolidBrush solidBrush2 = new SolidBrush(Color.FromArgb((int)(control.Opacity * 255), (int)control.FillColor.R, (int)control.FillColor.G, (int)control.FillColor.B));
+                    graphics.FillRectangle(backBrush, this.borderRect);
+                    SolidBrush transparentFillBrush = new SolidBrush(Color.FromArgb((int)(control.Opacity * 255), control.FillColor.R, control.FillColor.G, control.FillColor.B));
                     try
                     {
-                        graphics.FillRectangle(solidBrush2, this.borderRect);
+                        graphics.FillRectangle(transparentFillBrush, this.borderRect);
                     }
                     finally
                     {
-                        SolidBrush solidBrush3 = solidBrush2;
-                        while (solidBrush3 != null)
+                        if (transparentFillBrush != null)
                         {
-                            solidBrush3.Dispose();
-                            break;
+                            transparentFillBrush.Dispose();
                         }
                     }
                 }
                 finally
                 {
-                    SolidBrush solidBrush4 = solidBrush;
-                    while (solidBrush4 != null)
+                    if (backBrush != null)
                     {
-                        solidBrush4.Dispose();
-                        break;
+                        backBrush.Dispose();
                     }
                 }
                 return;
             }
-            SolidBrush solidBrush5 = new SolidBrush(control.FillColor);
+            SolidBrush fillBrush = new SolidBrush(control.FillColor);
             try
             {
-                graphics.FillRectangle(solidBrush5, this.borderRect);
+                graphics.FillRectangle(fillBrush, this.borderRect);
             }
             finally
             {
-                SolidBrush solidBrush6 = solidBrush5;
-                while (solidBrush6 != null)
+                if (fillBrush != null)
                 {
-                    solidBrush6.Dispose();
-                    break;
+                    fillBrush.Dispose();
                 }
             }
         }
@@ -783,9 +771,9 @@ namespace App.Media
                 throw new ArgumentOutOfRangeException(MessageText.adm(1880496309u));
             }
             int a = (int)(color.A * this.Opacity);
-            int r = (int)(color.R) + Convert.ToInt32((255 - color.R) / 100f * fAmt);
-            int g = (int)(color.G) + Convert.ToInt32((255 - color.G) / 100f * fAmt);
-            int b = (int)(color.B) + Convert.ToInt32((255 - color.B) / 100f * fAmt);
+            int r = color.R + Convert.ToInt32((255 - color.R) / 100f * fAmt);
+            int g = color.G + Convert.ToInt32((255 - color.G) / 100f * fAmt);
+            int b = color.B + Convert.ToInt32((255 - color.B) / 100f * fAmt);
             return Color.FromArgb(a, r, g, b);
         }
 
@@ -796,9 +784,9 @@ namespace App.Media
                 throw new ArgumentOutOfRangeException(MessageText.adm(1880496309u));
             }
             int a = (int)(color.A * this.Opacity);
-            int r = (int)(color.R - Convert.ToInt32(color.R / 100f * fAmt));
-            int g = (int)(color.G - Convert.ToInt32(color.G / 100f * fAmt));
-            int b = (int)(color.B - Convert.ToInt32(color.B / 100f * fAmt));
+            int r = color.R - Convert.ToInt32(color.R / 100f * fAmt);
+            int g = color.G - Convert.ToInt32(color.G / 100f * fAmt);
+            int b = color.B - Convert.ToInt32(color.B / 100f * fAmt);
             return Color.FromArgb(a, r, g, b);
         }
 
