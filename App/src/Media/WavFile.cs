@@ -399,10 +399,10 @@ namespace App.Media
 				header.SampleRate = first.SampleRate;
 				header.WriteHeader(outputPath);
 				byte[] buffer = this.ReadData(firstPath);
-				byte[] buffer2 = this.ReadData(secondPath);
+				byte[] secondBuffer = this.ReadData(secondPath);
 				int length = buffer.Length;
-				Array.Resize<byte>(ref buffer, buffer.Length + buffer2.Length);
-				Array.Copy(buffer2, 0, buffer, length, buffer2.Length);
+				Array.Resize<byte>(ref buffer, buffer.Length + secondBuffer.Length);
+				Array.Copy(secondBuffer, 0, buffer, length, secondBuffer.Length);
 				this.AppendData(outputPath, ref buffer);
 			}
 			catch (Exception exception)
