@@ -38,8 +38,6 @@ namespace App.Media
 
         private Color borderColor;
 
-        private Size size;
-
         private GraphicsPath clipPath;
 
         private Rectangle borderRect;
@@ -64,7 +62,6 @@ namespace App.Media
             {
                 if (value != base.Size)
                 {
-                    this.size = value;
                     base.Size = value;
                     this.Refresh();
                 }
@@ -238,7 +235,6 @@ namespace App.Media
             this.duration = new TimeSpan(0, 0, 0, 2);
             this.gridSize = 6;
             this.backColor = Color.Transparent;
-            this.size = new Size(100, 100);
             this.borderColor = Color.LightGray;
             this.enableTransparency = false;
             this.fillColor = Color.DodgerBlue;
