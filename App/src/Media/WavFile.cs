@@ -198,11 +198,11 @@ namespace App.Media
 					change = Convert.ToInt16((sample * percent) / 100);
 					if (increase)
 					{
-						sample = (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample + change));
+						sample = this.ClipSample(sample + change);
 					}
 					else
 					{
-						sample = (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample - change));
+						sample = this.ClipSample(sample - change);
 					}
 				}
 				catch
@@ -270,11 +270,7 @@ namespace App.Media
 				}
 				short firstSample = this.ReadSample(ref firstData, index);
 				short secondSample = this.ReadSample(ref secondData, secondIndex);
-				short mixed = ((firstSample + secondSample) < 0) ? short.MinValue : short.MaxValue;
-				if (((firstSample + secondSample) >= short.MinValue) && ((firstSample + secondSample) <= short.MaxValue))
-				{
-					mixed = Convert.ToInt16(firstSample + secondSample);
-				}
+				short mixed = this.ClipSample(firstSample + secondSample);
 				byte[] bytes = this.EncodeSample(mixed);
 				firstData[index] = bytes[0];
 				firstData[index + 1] = bytes[1];
@@ -420,6 +416,11 @@ namespace App.Media
 				num = Convert.ToInt16(~num | 1);
 			}
 			return num;
+		}
+
+		private short ClipSample(int sample)
+		{
+			return (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample));
 		}
 
 		private byte[] EncodeSample(short sample)
